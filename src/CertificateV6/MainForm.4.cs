@@ -509,7 +509,7 @@ namespace CertificateV6
             else if (rdSougouWomen.Checked) strSaveName = $"女子{dr["順位"]}_{dr["所属名称"]}";
             else strSaveName = $"男女総合{dr["順位"]}_{dr["所属名称"]}";
 
-            if (rdSaveDantai.Checked)
+            if (RdSougouSaveToTeam.Checked)
             {
                 string? 所属名称 = dr["所属名称"]?.ToString();
                 if (!string.IsNullOrEmpty(所属名称))
@@ -562,7 +562,7 @@ namespace CertificateV6
                 // Only first place gets a title. Second place prints as "第2位", not 準優勝.
                 case "【順位優勝】": if (dr["順位"] is DBNull) strReplace = ""; else strReplace = Convert.ToInt32(dr["順位"]) == 1 ? "優勝" : $"第{dr["順位"]}位"; break;
                 case "【順位数字】": strReplace = dr["順位"]?.ToString() ?? string.Empty; break;
-                case "【所属】": strReplace = dr["所属"]?.ToString()?.Trim() ?? String.Empty ; break;
+                case "【所属】": strReplace = dr["所属名称"]?.ToString()?.Trim() ?? String.Empty ; break;
                 case "【正式所属名】": strReplace = dr["所属名正式"]?.ToString()?.Trim() ?? string.Empty; break;
                 case "【得点】": strReplace = dr["得点"] is DBNull ? "" : $"{dr["得点"]}"; break;
             }
