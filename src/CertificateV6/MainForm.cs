@@ -180,8 +180,8 @@ namespace CertificateV6
 
             DgvKeyWord.DataSource = KeyWords;
             DgvKeyWord.ReadOnly = true;
-            DgvKeyWord.Columns["row"].Visible = false;
-            DgvKeyWord.Columns["col"].Visible = false;
+            DgvKeyWord.Columns["Row"].Visible = false;
+            DgvKeyWord.Columns["Col"].Visible = false;
             DgvKeyWord.Columns["Key"].HeaderText = "置換ワード";
             DgvKeyWord.Columns["Exp"].HeaderText = "説明";
             DgvKeyWord.Columns["Kojin"].HeaderText = "個人";

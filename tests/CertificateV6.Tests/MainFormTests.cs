@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using ResultSupport;
+using Xunit;
+
+namespace CertificateV6.Tests
+{
+    [Collection("database")]
+    public class MainFormTests : IDisposable
+    {
+        private readonly StandInServer server;
+        private readonly MainForm form;
+
+        public MainFormTests(StandInServer server)
+        {
+            this.server = server;
+            server.Use();
+            form = new MainForm();
+            form.Show();
+            Application.DoEvents();
+        }
+
+        public void Dispose()
+        {
+            form.Dispose();
+        }
+
+        private T Control<T>(string name) => Reflect.Get<T>(form, name);
+
+        private DataTable Results => (DataTable)Control<DataGridView>("DgvResults").DataSource;
+
+        private void ShowRace(short raceNo)
+        {
+            var list = Control<ComboBox>("SelectProgram");
+            list.SelectedItem = list.Items.Cast<Programs>().Single(p => p.競技番号 == raceNo);
+        }
+
+        private void ShowTab(string page)
+        {
+            Control<TabControl>("tabControl1").SelectedTab = Control<TabPage>(page);
+            Application.DoEvents();
+        }
+
+        private static long[] Ranks(DataTable table) => table.Rows.Cast<DataRow>().Select(r => Convert.ToInt64(r["Rank"])).ToArray();
+
+        [Fact]
+        public void Load_ShowsTheMeetItsRacesClassesAndKeywords()
+        {
+            Assert.StartsWith("競技結果差込印刷 Ver 6.0.0", form.Text);
+            Assert.Equal("第1回 みなと市民水泳競技大会", Control<Label>("大会名").Text);
+            Assert.Equal("みなと市総合プール", Control<Label>("Lblkaijou").Text);
+            Assert.Equal("2026/07/20 ～ 2026/07/21", Control<Label>("LblKaisaibi").Text);
+            Assert.Equal(6, Control<ComboBox>("SelectProgram").Items.Count);
+            Assert.Equal(new[] { "全体", "小学生", "一般" }, Control<ComboBox>("CbxClass").Items.Cast<KeyValuePair<int, string>>().Select(c => c.Value));
+            // Mono makes the grid's columns anew when the hidden tab is first shown, so its headings are read before that.
+            var keywords = Control<DataGridView>("DgvKeyWord");
+            Assert.Equal("置換ワード", keywords.Columns["Key"].HeaderText);
+            Assert.False(keywords.Columns["Row"].Visible);
+            ShowTab("ExName");
+            Assert.Equal(KeyWord.SetConst().Count, keywords.Rows.Count);
+            ShowTab("tabPage4");
+            Assert.Equal(19, Control<DataGridView>("DgvNameChange").Rows.Count);
+            Assert.Equal(DateTime.Today, Control<DateTimePicker>("dtpPrint").Value.Date);
+        }
+
+        [Fact]
+        public void Load_WithoutAMeetReportsAndCloses()
+        {
+            RSS_Settings.MeetNo = null;
+            using (var dialogs = new Dialogs())
+            using (var other = new MainForm())
+            {
+                other.Show();
+                Application.DoEvents();
+                Assert.Equal(new[] { "終了します。" }, dialogs.Messages);
+                Assert.True(other.IsDisposed || !other.Visible);
+            }
+        }
+
+        [Fact]
+        public void RaceList_ListsFinalsOnlyAndSteps()
+        {
+            var list = Control<ComboBox>("SelectProgram");
+            Control<CheckBox>("CbxFinal").Checked = true;
+            Assert.Equal(new short[] { 1, 2, 4, 5, 6 }, list.Items.Cast<Programs>().Select(p => p.競技番号));
+            Assert.Equal(0, list.SelectedIndex);
+            Reflect.Click(form, "BtnNext");
+            Assert.Equal(2, ((Programs)list.SelectedItem).競技番号);
+            list.SelectedIndex = 4;
+            Reflect.Click(form, "BtnNext");
+            Assert.Equal(4, list.SelectedIndex);
+            Control<CheckBox>("CbxFinal").Checked = false;
+            Assert.Equal(6, list.Items.Count);
+        }
+
+        [Fact]
+        public void Placings_RankOverallOrByClassUpToTheChosenPlace()
+        {
+            ShowRace(1);
+            // Overall: the class 2 swimmer is 1st, the tie is 6th, and the 9th is cut. Rows keep class order.
+            Assert.Equal(new long[] { 2, 3, 4, 5, 6, 6, 8, 1 }, Ranks(Results));
+            Assert.Equal("橋本 大和", Results.Rows[7]["選手名"]);
+            Control<NumericUpDown>("NudNumberOfList").Value = 6;
+            Assert.Equal(new long[] { 2, 3, 4, 5, 6, 6, 1 }, Ranks(Results));
+            Control<RadioButton>("RdClassRank").Checked = true;
+            Assert.Equal(new long[] { 1, 2, 3, 4, 5, 5, 1 }, Ranks(Results));
+            Assert.Equal("一般", Results.Rows[6]["クラス名称"]);
+            Assert.Contains(Control<DataGridView>("DgvResults").Columns.Cast<DataGridViewColumn>(), c => c.DataPropertyName == "組");
+
+            ShowRace(2);
+            // The disqualified swimmer and the open entry are not placed.
+            Assert.Equal(new long[] { 1, 2, 3, 4, 5, 6 }, Ranks(Results));
+            Assert.DoesNotContain(Control<DataGridView>("DgvResults").Columns.Cast<DataGridViewColumn>(), c => c.DataPropertyName == "組");
+        }
+
+        [Fact]
+        public void Placings_ShowRelayTeamsWithTheirSwimmers()
+        {
+            ShowRace(6);
+            Assert.Equal(new long[] { 1, 2 }, Ranks(Results));
+            Assert.Equal("青葉クラブ", Results.Rows[0]["チーム名"]);
+            Assert.Equal(new object[] { "井上 葵", "木村 陽菜", "林 凛", "清水 芽衣" },
+                new[] { "第１泳者名", "第２泳者名", "第３泳者名", "第４泳者名" }.Select(c => Results.Rows[0][c]));
+            Assert.Contains(Control<DataGridView>("DgvResults").Columns.Cast<DataGridViewColumn>(), c => c.DataPropertyName == "第４泳者名");
+        }
+    }
+}
