@@ -9,16 +9,21 @@ using Xunit;
 
 namespace CertificateV6.Tests
 {
+    /// <summary>
+    /// Opens the main window on the stand-in's sample meet, as the program does after MeetSelect.
+    /// </summary>
     [Collection("database")]
-    public class MainFormTests : IDisposable
+    public abstract class MainWindowTest : IDisposable
     {
-        private readonly StandInServer server;
-        private readonly MainForm form;
+        protected readonly StandInServer server;
+        protected readonly MainForm form;
+        protected readonly string folder = Path.Combine(Path.GetTempPath(), "certificates-" + Guid.NewGuid().ToString("N"));
 
-        public MainFormTests(StandInServer server)
+        protected MainWindowTest(StandInServer server)
         {
             this.server = server;
             server.Use();
+            Directory.CreateDirectory(folder);
             form = new MainForm();
             form.Show();
             Application.DoEvents();
@@ -27,25 +32,31 @@ namespace CertificateV6.Tests
         public void Dispose()
         {
             form.Dispose();
+            Directory.Delete(folder, true);
         }
 
-        private T Control<T>(string name) => Reflect.Get<T>(form, name);
+        protected T Control<T>(string name) => Reflect.Get<T>(form, name);
 
-        private DataTable Results => (DataTable)Control<DataGridView>("DgvResults").DataSource;
+        protected DataTable Results => (DataTable)Control<DataGridView>("DgvResults").DataSource;
 
-        private void ShowRace(short raceNo)
+        protected void ShowRace(short raceNo)
         {
             var list = Control<ComboBox>("SelectProgram");
             list.SelectedItem = list.Items.Cast<Programs>().Single(p => p.競技番号 == raceNo);
         }
 
-        private void ShowTab(string page)
+        protected void ShowTab(string page)
         {
             Control<TabControl>("tabControl1").SelectedTab = Control<TabPage>(page);
             Application.DoEvents();
         }
 
-        private static long[] Ranks(DataTable table) => table.Rows.Cast<DataRow>().Select(r => Convert.ToInt64(r["Rank"])).ToArray();
+        protected static long[] Ranks(DataTable table) => table.Rows.Cast<DataRow>().Select(r => Convert.ToInt64(r["Rank"])).ToArray();
+    }
+
+    public class MainFormTests : MainWindowTest
+    {
+        public MainFormTests(StandInServer server) : base(server) { }
 
         [Fact]
         public void Load_ShowsTheMeetItsRacesClassesAndKeywords()

@@ -98,7 +98,7 @@ namespace CertificateV6.Tests
                     Messages.Add((string)Reflect.Get(form, "msgbox_text"));
                     form.DialogResult = answer is DialogResult result ? result : DialogResult.OK;
                 }
-                else if (Reflect.Get(form, "owner") is FileDialog fileDialog)
+                else if (form.GetType().Name == "DialogForm" && Reflect.Get(form, "owner") is FileDialog fileDialog)
                 {
                     ((ComboBox)Reflect.Get(fileDialog, "fileNameComboBox")).Text = (string)answer;
                     ((Button)Reflect.Get(fileDialog, "openSaveButton")).PerformClick();
