@@ -138,5 +138,69 @@ namespace CertificateV6.Tests
                 new[] { "第１泳者名", "第２泳者名", "第３泳者名", "第４泳者名" }.Select(c => Results.Rows[0][c]));
             Assert.Contains(Control<DataGridView>("DgvResults").Columns.Cast<DataGridViewColumn>(), c => c.DataPropertyName == "第４泳者名");
         }
+        private string Value(string key, short raceNo, int row)
+        {
+            ShowRace(raceNo);
+            var program = Control<ComboBox>("SelectProgram").SelectedItem;
+            return (string)Reflect.Call(form, "GetReplaceValue", key, Results.Rows[row], program);
+        }
+
+        [Fact]
+        public void GetReplaceValue_FillsPlaceTimeDateAgeAndNames()
+        {
+            // Race 1, row 0 is 山田 太郎: 2nd overall, 31.85 with a new record, born 2014/05/10.
+            Assert.Equal("第2位", Value("【順位】", 1, 0));
+            Assert.Equal("第2位", Value("【順位優勝】", 1, 0));
+            Assert.Equal("優勝", Value("【順位優勝】", 1, 7));
+            Assert.Equal("2", Value("【順位数字】", 1, 0));
+            Assert.Equal(" 31.85 ", Value("【タイム】", 1, 0));
+            Assert.Equal(" 1分00秒55 ", Value("【タイム分秒】", 4, 1));
+            Assert.Equal("（大会新）", Value("【（新記録）】", 1, 0));
+            Assert.Equal("", Value("【（新記録）】", 1, 1));
+            Assert.Equal("2026年07月20日", Value("【日付西暦】", 1, 0));
+            Assert.Equal("令和8年7月21日", Value("【日付和暦】", 4, 0));
+            Assert.Equal("8", Value("【和暦年】", 1, 0));
+            Assert.Equal("7", Value("【月】", 1, 0));
+            // The base date 2026/04/01 comes before the birthday in 2026.
+            Assert.Equal("11", Value("【年齢】", 1, 0));
+            Assert.Equal("小学", Value("【学校】", 1, 0));
+            Assert.Equal("小", Value("【学】", 1, 0));
+            Assert.Equal("みなとSC", Value("【所属】", 1, 0));
+            Assert.Equal("みなとスイミングクラブ", Value("【正式所属名】", 1, 0));
+            Assert.Equal("小学生", Value("【クラス】", 1, 0));
+            Assert.Equal("No.1 男子小学生 50m 自由形 タイム決勝", Value("【競技タイトル】", 1, 0));
+            Assert.Equal("", Value("【不明】", 1, 0));
+
+            ShowTab("tabPage4");
+            var names = (DataTable)Control<DataGridView>("DgvNameChange").DataSource;
+            names.Select("選手番号 = 1")[0]["正式氏名"] = "山田 太郞";
+            Assert.Equal("山田 太郞", Value("【正式氏名】", 1, 0));
+            Assert.Equal("山田 太郞", Value("【第一泳者正式】", 5, 0));
+            Assert.Equal("みなとSC", Value("【チーム名】", 5, 0));
+            Assert.Equal("高橋 翔", Value("【第4泳者】", 5, 0));
+            Assert.Equal("第1位", Value("【順位】", 5, 0));
+        }
+
+        [Fact]
+        public void Template_ChoiceListsTheKeywordsOfEachSheet()
+        {
+            using (var book = new ClosedXML.Excel.XLWorkbook())
+            {
+                book.AddWorksheet("個人賞状").Cell(2, 3).Value = "【氏名】殿 【順位優勝】 【順位】";
+                book.AddWorksheet("団体賞状").Cell(1, 1).Value = "【得点】 【正式所属名】";
+                book.SaveAs(Path.Combine(folder, "t.xlsx"));
+            }
+            using (new Dialogs(Path.Combine(folder, "t.xlsx")))
+            {
+                Reflect.Click(form, "BtnHinagata");
+            }
+            Assert.Equal(Path.Combine(folder, "t.xlsx"), Control<Label>("Lblひな型").Text);
+            Assert.Equal("【順位】、【順位優勝】、【氏名】", Control<RichTextBox>("RtbxKojin").Text);
+            Assert.Equal("", Control<RichTextBox>("RtbxRelay").Text);
+            Assert.Equal("【正式所属名】、【得点】", Control<RichTextBox>("RtbxTeam").Text);
+
+            Reflect.Call(form, "CheckAndList", Path.Combine(folder, "missing.xlsx"));
+            Assert.Equal("", Control<RichTextBox>("RtbxKojin").Text);
+        }
     }
 }

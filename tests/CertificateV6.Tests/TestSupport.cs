@@ -72,8 +72,8 @@ namespace CertificateV6.Tests
 
     /// <summary>
     /// Answers the modal dialogs the program opens while a test runs: a message box takes the next
-    /// DialogResult (OK by default), a file dialog the next path, any other dialog a click on the
-    /// button with the next caption. Each message box text is kept in Messages.
+    /// DialogResult (OK by default), a file dialog the next path, any other dialog the next action or a
+    /// click on the button with the next caption. Each message box text is kept in Messages.
     /// </summary>
     internal sealed class Dialogs : IDisposable
     {
@@ -102,6 +102,10 @@ namespace CertificateV6.Tests
                 {
                     ((ComboBox)Reflect.Get(fileDialog, "fileNameComboBox")).Text = (string)answer;
                     ((Button)Reflect.Get(fileDialog, "openSaveButton")).PerformClick();
+                }
+                else if (answer is Action<Form> act)
+                {
+                    act(form);
                 }
                 else
                 {
