@@ -208,7 +208,7 @@ namespace CertificateV6.Tests
         }
 
         [Fact]
-        public void TeamPrint_NeedsPointsFirstThenPrintsAndPreviews()
+        public void TeamPrintAndPdf_NeedPointsFirst()
         {
             ShowTab("tabPage2");
             Control<DataGridView>("dgvSougou").DataSource = null;
@@ -220,6 +220,10 @@ namespace CertificateV6.Tests
             Assert.Equal(2, Directory.GetFiles(printed, "printout-*").Length);
             Execute("button2");
             Assert.Equal(2, Directory.GetFiles(printed, "preview-*").Length);
+
+            Control<RadioButton>("RdPdfSougou").Checked = true;
+            Execute("button3");
+            Assert.Equal(new[] { "女子1_さくらSS.pdf", "女子2_青葉クラブ.pdf" }, Made("", "*.pdf"));
         }
     }
 }
