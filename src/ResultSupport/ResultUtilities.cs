@@ -58,16 +58,16 @@ namespace ResultSupport
         /// <returns>順位, 所属名称, 所属名正式, 得点 の表（得点の高い順、同点は同順位）</returns>
         public static DataTable GetPointTable(int sexCode, int classNo)
         {
-            var programs = new List<Programs>();
+            var programs = new Dictionary<short, Programs>();
             foreach (DataRow row in GetMeetTable("SELECT * FROM プログラム LEFT JOIN クラス ON クラス.クラス番号 = プログラム.クラス番号 AND クラス.大会番号 = プログラム.大会番号 WHERE プログラム.大会番号 = @meetNo").Rows)
             {
                 var program = new Programs();
                 program.SetData(row);
-                if (program.ポイント計算 == true) programs.Add(program);
+                if (program.ポイント計算 == true) programs[program.競技番号] = program;
             }
 
             var usagePoints = GetMeetTable("SELECT * FROM ポイント設定 WHERE 大会番号 = @meetNo").Rows.Cast<DataRow>().Select(row => new UsagePoint(row)).ToList();
-            int size = usagePoints.Select(u => (int)u.ポイント設定番号).Concat(programs.Select(p => (int)(p.ポイント設定番号 ?? 0))).DefaultIfEmpty(0).Max() + 1;
+            int size = usagePoints.Select(u => (int)u.ポイント設定番号).Concat(programs.Values.Select(p => (int)(p.ポイント設定番号 ?? 0))).DefaultIfEmpty(0).Max() + 1;
             UsagePoints = new UsagePoint[size];
             foreach (var usagePoint in usagePoints) UsagePoints[usagePoint.ポイント設定番号] = usagePoint;
 
@@ -77,25 +77,23 @@ namespace ResultSupport
                 .ToDictionary(row => Convert.ToInt32(row["チーム番号"]), row => row["所属番号"] is DBNull ? (int?)null : Convert.ToInt32(row["所属番号"]));
 
             var tally = new SortedDictionary<int, PointData>();
-            foreach (var program in programs)
+            // Every race of the meet is ranked in one query, within each 新記録判定クラス.
+            DataTable results = GetMeetTable("SELECT RANK() OVER(PARTITION BY 競技番号, 新記録判定クラス ORDER BY ゴール) AS Rank, * FROM 記録 WHERE 大会番号 = @meetNo AND 事由入力ステータス = 0 AND オープン = 0 AND ゴール <> ''");
+            foreach (DataRow row in results.Rows)
             {
-                var parameters = new Dictionary<string, object> { { "@meetNo", RSS_Settings.MeetNo }, { "@programNo", program.競技番号 } };
-                DataTable results = DbHelper.GetTable("SELECT RANK() OVER(PARTITION BY 新記録判定クラス ORDER BY ゴール) AS Rank, * FROM 記録 WHERE 大会番号 = @meetNo AND 競技番号 = @programNo AND 事由入力ステータス = 0 AND オープン = 0 AND ゴール <> ''", parameters);
-                foreach (DataRow row in results.Rows)
+                var race = new RaceData(row);
+                if (!programs.TryGetValue(race.競技番号, out Programs program)) continue;
+                int entryNo = race.選手番号 ?? 0;
+                int? clubNo = program.IsRelay
+                    ? (teams.TryGetValue(entryNo, out int? teamClub) ? teamClub : null)
+                    : (athletes.TryGetValue(entryNo, out Athlete athlete) ? athlete.所属番号１ : null);
+                if (clubNo == null || !clubs.TryGetValue(clubNo.Value, out DataRow club)) continue;
+                if (!tally.TryGetValue(clubNo.Value, out PointData pointData))
                 {
-                    var race = new RaceData(row);
-                    int entryNo = race.選手番号 ?? 0;
-                    int? clubNo = program.IsRelay
-                        ? (teams.TryGetValue(entryNo, out int? teamClub) ? teamClub : null)
-                        : (athletes.TryGetValue(entryNo, out Athlete athlete) ? athlete.所属番号１ : null);
-                    if (clubNo == null || !clubs.TryGetValue(clubNo.Value, out DataRow club)) continue;
-                    if (!tally.TryGetValue(clubNo.Value, out PointData pointData))
-                    {
-                        pointData = new PointData(club["登録団体"] as string, club["所属名"] as string, club["所属名正式"] as string);
-                        tally[clubNo.Value] = pointData;
-                    }
-                    pointData.AddRaceDetail(program.性別コード ?? 0, program.種目コード ?? 0, Convert.ToInt16(row["Rank"]), race.新記録判定クラス ?? 0, program.ポイント設定番号 ?? 0);
+                    pointData = new PointData(club["登録団体"] as string, club["所属名"] as string, club["所属名正式"] as string);
+                    tally[clubNo.Value] = pointData;
                 }
+                pointData.AddRaceDetail(program.性別コード ?? 0, program.種目コード ?? 0, Convert.ToInt16(row["Rank"]), race.新記録判定クラス ?? 0, program.ポイント設定番号 ?? 0);
             }
 
             var table = new DataTable();
