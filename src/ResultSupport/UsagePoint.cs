@@ -10,28 +10,29 @@ namespace ResultSupport {
             ポイント設定番号 = row.Field<short>("ポイント設定番号");
             ポイント設定名称 = row.Field<string>("ポイント設定名称");
             // ".0" is removed before Int32.Parse, so a value stored as a floating number, such as
-            // "10.0", parses as 10. Any other non-integer text throws FormatException, and
-            // construction fails. The same rule applies to all twenty columns.
-            _1位ポイント = Int32.Parse(row["１位ポイント"]?.ToString()?.Replace(".0", "") ?? "0");
-            _2位ポイント = Int32.Parse(row["２位ポイント"]?.ToString()?.Replace(".0", "") ?? "0");
-            _3位ポイント = Int32.Parse(row["３位ポイント"]?.ToString()?.Replace(".0", "") ?? "0");
-            _4位ポイント = Int32.Parse(row["４位ポイント"]?.ToString()?.Replace(".0", "") ?? "0");
-            _5位ポイント = Int32.Parse(row["５位ポイント"]?.ToString()?.Replace(".0", "") ?? "0");
-            _6位ポイント = Int32.Parse(row["６位ポイント"]?.ToString()?.Replace(".0", "") ?? "0");
-            _7位ポイント = Int32.Parse(row["７位ポイント"]?.ToString()?.Replace(".0", "") ?? "0");
-            _8位ポイント = Int32.Parse(row["８位ポイント"]?.ToString()?.Replace(".0", "") ?? "0");
-            _9位ポイント = Int32.Parse(row["９位ポイント"]?.ToString()?.Replace(".0", "") ?? "0");
-            _10位ポイント = Int32.Parse(row["１０位ポイント"]?.ToString()?.Replace(".0", "") ?? "0");
-            _11位ポイント = Int32.Parse(row["１１位ポイント"]?.ToString()?.Replace(".0", "") ?? "0");
-            _12位ポイント = Int32.Parse(row["１２位ポイント"]?.ToString()?.Replace(".0", "") ?? "0");
-            _13位ポイント = Int32.Parse(row["１３位ポイント"]?.ToString()?.Replace(".0", "") ?? "0");
-            _14位ポイント = Int32.Parse(row["１４位ポイント"]?.ToString()?.Replace(".0", "") ?? "0");
-            _15位ポイント = Int32.Parse(row["１５位ポイント"]?.ToString()?.Replace(".0", "") ?? "0");
-            _16位ポイント = Int32.Parse(row["１６位ポイント"]?.ToString()?.Replace(".0", "") ?? "0");
-            _17位ポイント = Int32.Parse(row["１７位ポイント"]?.ToString()?.Replace(".0", "") ?? "0");
-            _18位ポイント = Int32.Parse(row["１８位ポイント"]?.ToString()?.Replace(".0", "") ?? "0");
-            _19位ポイント = Int32.Parse(row["１９位ポイント"]?.ToString()?.Replace(".0", "") ?? "0");
-            _20位ポイント = Int32.Parse(row["２０位ポイント"]?.ToString()?.Replace(".0", "") ?? "0");
+            // "10.0", parses as 10. An empty (DBNull) column counts as 0. Any other non-integer
+            // text throws FormatException, and construction fails. The same rule applies to all
+            // twenty columns.
+            _1位ポイント = Int32.Parse(row.Field<object>("１位ポイント")?.ToString()?.Replace(".0", "") ?? "0");
+            _2位ポイント = Int32.Parse(row.Field<object>("２位ポイント")?.ToString()?.Replace(".0", "") ?? "0");
+            _3位ポイント = Int32.Parse(row.Field<object>("３位ポイント")?.ToString()?.Replace(".0", "") ?? "0");
+            _4位ポイント = Int32.Parse(row.Field<object>("４位ポイント")?.ToString()?.Replace(".0", "") ?? "0");
+            _5位ポイント = Int32.Parse(row.Field<object>("５位ポイント")?.ToString()?.Replace(".0", "") ?? "0");
+            _6位ポイント = Int32.Parse(row.Field<object>("６位ポイント")?.ToString()?.Replace(".0", "") ?? "0");
+            _7位ポイント = Int32.Parse(row.Field<object>("７位ポイント")?.ToString()?.Replace(".0", "") ?? "0");
+            _8位ポイント = Int32.Parse(row.Field<object>("８位ポイント")?.ToString()?.Replace(".0", "") ?? "0");
+            _9位ポイント = Int32.Parse(row.Field<object>("９位ポイント")?.ToString()?.Replace(".0", "") ?? "0");
+            _10位ポイント = Int32.Parse(row.Field<object>("１０位ポイント")?.ToString()?.Replace(".0", "") ?? "0");
+            _11位ポイント = Int32.Parse(row.Field<object>("１１位ポイント")?.ToString()?.Replace(".0", "") ?? "0");
+            _12位ポイント = Int32.Parse(row.Field<object>("１２位ポイント")?.ToString()?.Replace(".0", "") ?? "0");
+            _13位ポイント = Int32.Parse(row.Field<object>("１３位ポイント")?.ToString()?.Replace(".0", "") ?? "0");
+            _14位ポイント = Int32.Parse(row.Field<object>("１４位ポイント")?.ToString()?.Replace(".0", "") ?? "0");
+            _15位ポイント = Int32.Parse(row.Field<object>("１５位ポイント")?.ToString()?.Replace(".0", "") ?? "0");
+            _16位ポイント = Int32.Parse(row.Field<object>("１６位ポイント")?.ToString()?.Replace(".0", "") ?? "0");
+            _17位ポイント = Int32.Parse(row.Field<object>("１７位ポイント")?.ToString()?.Replace(".0", "") ?? "0");
+            _18位ポイント = Int32.Parse(row.Field<object>("１８位ポイント")?.ToString()?.Replace(".0", "") ?? "0");
+            _19位ポイント = Int32.Parse(row.Field<object>("１９位ポイント")?.ToString()?.Replace(".0", "") ?? "0");
+            _20位ポイント = Int32.Parse(row.Field<object>("２０位ポイント")?.ToString()?.Replace(".0", "") ?? "0");
         }
 
         public short 大会番号 { get; private set; }
