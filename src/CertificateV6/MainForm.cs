@@ -420,7 +420,8 @@ namespace CertificateV6
                         SelectProgram.Items.Add(program);
                     }
                 }
-                SelectProgram.SelectedIndex = 0;
+                // With CbxFinal checked, a meet with no finals yet leaves the list empty.
+                if (SelectProgram.Items.Count > 0) SelectProgram.SelectedIndex = 0;
             }
             else
             {

@@ -106,6 +106,19 @@ namespace CertificateV6.Tests
             Assert.Equal(4, list.SelectedIndex);
             Control<CheckBox>("CbxFinal").Checked = false;
             Assert.Equal(6, list.Items.Count);
+
+            // Before any final: the list is empty.
+            var meet = new Dictionary<string, object> { { "@meetNo", RSS_Settings.MeetNo } };
+            DbHelper.ExecuteScalar("UPDATE プログラム SET 予決コード = 1 WHERE 大会番号 = @meetNo", meet);
+            try
+            {
+                Control<CheckBox>("CbxFinal").Checked = true;
+                Assert.Empty(list.Items);
+            }
+            finally
+            {
+                DbHelper.ExecuteScalar("UPDATE プログラム SET 予決コード = CASE 競技番号 WHEN 3 THEN 1 WHEN 4 THEN 3 ELSE 5 END WHERE 大会番号 = @meetNo", meet);
+            }
         }
 
         [Fact]
