@@ -186,7 +186,8 @@ namespace CertificateV6
                         SortMode = DataGridViewColumnSortMode.NotSortable
                     }
                 );
-                DgvResults.Columns.Add(
+                // Class ranking already shows the class next to the rank.
+                if (!RdClassRank.Checked) DgvResults.Columns.Add(
                     new DataGridViewTextBoxColumn()
                     {
                         DataPropertyName = "クラス名称",
