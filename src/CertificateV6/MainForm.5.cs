@@ -416,10 +416,10 @@ namespace CertificateV6
                             MessageBox.Show("'SwimMeetCode' が見つかりません。", "エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
                             return;
                         }
-                        // GetString returns null for a JSON null, which becomes empty here. It
-                        // throws InvalidOperationException for numbers and other non-string kinds,
+                        // GetString returns null for a JSON null, which becomes empty here. A number
+                        // is read as its text. Other non-string kinds throw InvalidOperationException,
                         // and that is not caught in this method.
-                        string jsonMeetCode = meetCodeElem.GetString()?.Trim() ?? string.Empty;
+                        string jsonMeetCode = (meetCodeElem.ValueKind == JsonValueKind.Number ? meetCodeElem.GetRawText() : meetCodeElem.GetString())?.Trim() ?? string.Empty;
 
                         // Extract Name from SWIMMEET
                         string jsonMeetName = TryGetPropertyIgnoreCase(swimMeetElem, "Name", out JsonElement nameElem) && nameElem.ValueKind == JsonValueKind.String
@@ -507,7 +507,7 @@ namespace CertificateV6
                             // The same GetString rule applies to ClubID. Entries without ClubID,
                             // or with a blank one, are skipped and appear in none of the three
                             // counts.
-                            string clubId = clubIdElem.GetString()?.Trim() ?? string.Empty;
+                            string clubId = (clubIdElem.ValueKind == JsonValueKind.Number ? clubIdElem.GetRawText() : clubIdElem.GetString())?.Trim() ?? string.Empty;
                             if (string.IsNullOrEmpty(clubId)) continue;
 
                             // The return value is not checked. When FormalName is absent, the out
