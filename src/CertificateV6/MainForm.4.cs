@@ -165,7 +165,7 @@ namespace CertificateV6
             try
             {
                 // A null SelectedValue means class 0. Any failure here or in GetPointTable returns
-                // silently and leaves the grid as it was.
+                // silently and empties the grid, so no earlier result is printed as this one.
                 int intClass = (int)(CbxClass.SelectedValue ?? 0);
                 if (rdSougouMen.Checked)
                 {
@@ -182,6 +182,7 @@ namespace CertificateV6
             }
             catch
             {
+                dgvSougou.DataSource = null;
                 return;
             }
 
