@@ -19,11 +19,11 @@ namespace AAA_Result_Base
     public class MeetSelect : Form
     {
         private IContainer components;
-        private Button button1;
+        private Button ReselectServer;
         private TextBox ServerNameText;
         private Label label1;
         private DataGridView MeetList;
-        private Button CloseFrom;
+        private Button CloseForm;
         private Button SelectMeet;
 
         public MeetSelect()
@@ -79,7 +79,7 @@ namespace AAA_Result_Base
             CertificateV6.Properties.Settings.Default.Save();
         }
 
-        private void Button1_Click(object sender, EventArgs e)
+        private void ReselectServer_Click(object sender, EventArgs e)
         {
             new CertificateV6.ServerNameInput().ShowDialog();
             this.ServerNameText.Text = CertificateV6.Properties.Settings.Default.ServerName;
@@ -160,7 +160,7 @@ namespace AAA_Result_Base
             }
         }
 
-        private void CloseFrom_Click(object sender, EventArgs e)
+        private void CloseForm_Click(object sender, EventArgs e)
         {
             base.Close();
         }
@@ -194,22 +194,22 @@ namespace AAA_Result_Base
 
         private void InitializeComponent()
         {
-            this.button1 = new Button();
+            this.ReselectServer = new Button();
             this.ServerNameText = new TextBox();
             this.label1 = new Label();
             this.MeetList = new DataGridView();
-            this.CloseFrom = new Button();
+            this.CloseForm = new Button();
             this.SelectMeet = new Button();
             ((ISupportInitialize)this.MeetList).BeginInit();
             base.SuspendLayout();
-            this.button1.Location = new Point(0x314, 0x2f);
-            this.button1.Margin = new Padding(3, 4, 3, 4);
-            this.button1.Name = "button1";
-            this.button1.Size = new Size(0x8b, 0x4b);
-            this.button1.TabIndex = 0;
-            this.button1.Text = "サーバー再選択";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new EventHandler(this.Button1_Click);
+            this.ReselectServer.Location = new Point(0x314, 0x2f);
+            this.ReselectServer.Margin = new Padding(3, 4, 3, 4);
+            this.ReselectServer.Name = "ReselectServer";
+            this.ReselectServer.Size = new Size(0x8b, 0x4b);
+            this.ReselectServer.TabIndex = 0;
+            this.ReselectServer.Text = "サーバー再選択";
+            this.ReselectServer.UseVisualStyleBackColor = true;
+            this.ReselectServer.Click += new EventHandler(this.ReselectServer_Click);
             this.ServerNameText.Location = new Point(0xa7, 8);
             this.ServerNameText.Margin = new Padding(3, 4, 3, 4);
             this.ServerNameText.Name = "ServerNameText";
@@ -232,14 +232,14 @@ namespace AAA_Result_Base
             this.MeetList.Size = new Size(0x300, 0x219);
             this.MeetList.TabIndex = 3;
             this.MeetList.CellContentClick += new DataGridViewCellEventHandler(this.MeetList_CellContentClick);
-            this.CloseFrom.Location = new Point(0x314, 0x1fd);
-            this.CloseFrom.Margin = new Padding(3, 4, 3, 4);
-            this.CloseFrom.Name = "CloseFrom";
-            this.CloseFrom.Size = new Size(0x8b, 0x4b);
-            this.CloseFrom.TabIndex = 4;
-            this.CloseFrom.Text = "選択せず終了";
-            this.CloseFrom.UseVisualStyleBackColor = true;
-            this.CloseFrom.Click += new EventHandler(this.CloseFrom_Click);
+            this.CloseForm.Location = new Point(0x314, 0x1fd);
+            this.CloseForm.Margin = new Padding(3, 4, 3, 4);
+            this.CloseForm.Name = "CloseForm";
+            this.CloseForm.Size = new Size(0x8b, 0x4b);
+            this.CloseForm.TabIndex = 4;
+            this.CloseForm.Text = "選択せず終了";
+            this.CloseForm.UseVisualStyleBackColor = true;
+            this.CloseForm.Click += new EventHandler(this.CloseForm_Click);
             this.SelectMeet.Location = new Point(0x314, 0xc1);
             this.SelectMeet.Margin = new Padding(3, 4, 3, 4);
             this.SelectMeet.Name = "SelectMeet";
@@ -252,11 +252,11 @@ namespace AAA_Result_Base
             base.AutoScaleMode = AutoScaleMode.Font;
             base.ClientSize = new Size(0x3ab, 600);
             base.Controls.Add(this.SelectMeet);
-            base.Controls.Add(this.CloseFrom);
+            base.Controls.Add(this.CloseForm);
             base.Controls.Add(this.MeetList);
             base.Controls.Add(this.label1);
             base.Controls.Add(this.ServerNameText);
-            base.Controls.Add(this.button1);
+            base.Controls.Add(this.ReselectServer);
             base.Margin = new Padding(3, 4, 3, 4);
             base.Name = "MeetSelect";
             this.Text = "大会選択";

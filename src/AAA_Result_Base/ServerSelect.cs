@@ -14,7 +14,7 @@ namespace AAA_Result_Base
     public class ServerSelect : Form
     {
         private IContainer components;
-        private Button button1;
+        private Button BackToMeetSelect;
         private ComboBox ServerList;
 
         public string SelectedServer { get; private set; } = string.Empty;
@@ -61,7 +61,7 @@ namespace AAA_Result_Base
             this.SelectedServer = this.ServerList.SelectedItem?.ToString();
         }
 
-        private void Button1_Click(object sender, EventArgs e)
+        private void BackToMeetSelect_Click(object sender, EventArgs e)
         {
             base.Close();
         }
@@ -77,17 +77,17 @@ namespace AAA_Result_Base
 
         private void InitializeComponent()
         {
-            this.button1 = new Button();
+            this.BackToMeetSelect = new Button();
             this.ServerList = new ComboBox();
             base.SuspendLayout();
-            this.button1.Location = new Point(430, 0x6c);
-            this.button1.Margin = new Padding(3, 4, 3, 4);
-            this.button1.Name = "button1";
-            this.button1.Size = new Size(0xe1, 0x54);
-            this.button1.TabIndex = 3;
-            this.button1.Text = "大会選択に戻る";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new EventHandler(this.Button1_Click);
+            this.BackToMeetSelect.Location = new Point(430, 0x6c);
+            this.BackToMeetSelect.Margin = new Padding(3, 4, 3, 4);
+            this.BackToMeetSelect.Name = "BackToMeetSelect";
+            this.BackToMeetSelect.Size = new Size(0xe1, 0x54);
+            this.BackToMeetSelect.TabIndex = 3;
+            this.BackToMeetSelect.Text = "大会選択に戻る";
+            this.BackToMeetSelect.UseVisualStyleBackColor = true;
+            this.BackToMeetSelect.Click += new EventHandler(this.BackToMeetSelect_Click);
             this.ServerList.Font = new Font("Yu Gothic UI", 18f, FontStyle.Regular, GraphicsUnit.Point, 0x80);
             this.ServerList.FormattingEnabled = true;
             this.ServerList.Location = new Point(14, 0x10);
@@ -99,7 +99,7 @@ namespace AAA_Result_Base
             base.AutoScaleDimensions = new SizeF(8f, 20f);
             base.AutoScaleMode = AutoScaleMode.Font;
             base.ClientSize = new Size(0x29d, 0xd0);
-            base.Controls.Add(this.button1);
+            base.Controls.Add(this.BackToMeetSelect);
             base.Controls.Add(this.ServerList);
             base.FormBorderStyle = FormBorderStyle.Fixed3D;
             base.Margin = new Padding(3, 4, 3, 4);

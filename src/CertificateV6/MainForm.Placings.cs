@@ -413,7 +413,7 @@ namespace CertificateV6
                 SetSaveFolder();
             }
         }
-        private void BtnExcute_Click(object sender, EventArgs e)
+        private void BtnExecute_Click(object sender, EventArgs e)
         {
             // NowPrint is hidden again in finally whatever SetData does. SetData catches errors
             // inside its own try, so this catch sees only those thrown before that point, such as
@@ -452,7 +452,7 @@ namespace CertificateV6
         }
         #endregion
         /// <summary>
-        /// blnPrint is passed to SetExcel unchanged: BtnExcute passes true and BtnPreview false.
+        /// blnPrint is passed to SetExcel unchanged: BtnExecute passes true and BtnPreview false.
         /// RdAllRace, RdDisplayed or RdSelected decides which rows are used, and each row gets one
         /// SetExcel call.
         /// </summary>

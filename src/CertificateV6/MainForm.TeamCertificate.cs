@@ -243,12 +243,12 @@ namespace CertificateV6
             LblSougouSaveTo.Text = this.SetSaveTo();
         }
 
-        private void button2_Click(object sender, EventArgs e)
+        private void BtnPreviewSougou_Click(object sender, EventArgs e)
         {
             SetSougouData(false);
         }
 
-        private void button3_Click(object sender, EventArgs e)
+        private void BtnExecuteSougou_Click(object sender, EventArgs e)
         {
             SetSougouData(true);
         }

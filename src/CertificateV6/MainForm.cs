@@ -76,7 +76,7 @@ namespace CertificateV6
         private RadioButton rdSaveDantai;
         private Button BtnSaveTo;
         private Label LblSaveTo;
-        private Button BtnExcute;
+        private Button BtnExecute;
         private Button BtnPreview;
         private Button BtnClose;
         private RichTextBox RtbxKojin;
@@ -94,8 +94,8 @@ namespace CertificateV6
         private RadioButton RdSelectedTeam;
         private Button BtnCalcPoint;
         private Label label7;
-        private Button button2;
-        private Button button3;
+        private Button BtnPreviewSougou;
+        private Button BtnExecuteSougou;
         private GroupBox groupBox2;
         private GroupBox groupBox3;
         private RadioButton RdPdfSougou;

@@ -79,7 +79,7 @@ namespace CertificateV6.Tests
             ShowRace(1);
             Control<RadioButton>("RdToExcel").Checked = true;
 
-            var dialogs = Execute("BtnExcute");
+            var dialogs = Execute("BtnExecute");
 
             Assert.Equal(new[] { "賞状の作成が完了しました。" }, dialogs.Messages);
             Assert.Equal(8, Made().Length - 1);
@@ -101,11 +101,11 @@ namespace CertificateV6.Tests
             grid.Rows[7].Selected = true;
 
             Control<RadioButton>("rdSaveSyumoku").Checked = true;
-            Execute("BtnExcute");
+            Execute("BtnExecute");
             Assert.Equal(new[] { Race1 + "_1_橋本 大和.xlsx", Race1 + "_2_山田 太郎.xlsx" }, Made(Race1));
 
             Control<RadioButton>("rdSaveDantai").Checked = true;
-            Execute("BtnExcute");
+            Execute("BtnExecute");
             Assert.Equal(new[] { Race1 + "_2_山田 太郎.xlsx" }, Made("みなとSC"));
             Assert.Equal(new[] { Race1 + "_1_橋本 大和.xlsx" }, Made("さくらSS"));
         }
@@ -117,7 +117,7 @@ namespace CertificateV6.Tests
             Control<RadioButton>("RdAllRace").Checked = true;
             ShowRace(5);
 
-            Execute("BtnExcute");
+            Execute("BtnExecute");
 
             Assert.Equal(8 + 6 + 3 + 3 + 2 + 2, Made().Length - 1);
             Assert.Equal(5, ((ResultSupport.Programs)Control<ComboBox>("SelectProgram").SelectedItem).競技番号);
@@ -130,11 +130,11 @@ namespace CertificateV6.Tests
         {
             ShowRace(6);
             Control<NumericUpDown>("RelayPrint").Value = 3;
-            Execute("BtnExcute");
+            Execute("BtnExecute");
             Assert.Equal(2 * 3, Directory.GetFiles(printed).Length);
 
             ShowRace(4);
-            var dialogs = Execute("BtnExcute");
+            var dialogs = Execute("BtnExecute");
             Assert.Empty(dialogs.Messages);
             Assert.Equal(6 + 3, Directory.GetFiles(printed).Length);
         }
@@ -158,7 +158,7 @@ namespace CertificateV6.Tests
             Control<DataGridView>("DgvResults").ClearSelection();
             Control<DataGridView>("DgvResults").Rows[1].Selected = true;
 
-            var dialogs = Execute("BtnExcute");
+            var dialogs = Execute("BtnExecute");
 
             Assert.Equal(new[] { "賞状の作成が完了しました。" }, dialogs.Messages);
             string pdf = Path.Combine(folder, "No.6_女子小学生_4×50m_メドレーリレー_タイム決勝_2_さくらSS.pdf");
@@ -169,17 +169,17 @@ namespace CertificateV6.Tests
         public void Execute_AsksForTheTemplateAndTheFolderFirst()
         {
             Control<Label>("Lblひな型").Text = "";
-            var dialogs = Execute("BtnExcute", DialogResult.No);
+            var dialogs = Execute("BtnExecute", DialogResult.No);
             Assert.StartsWith("ひな型ファイルが指定されていません。", dialogs.Messages.Single());
             Assert.Empty(Directory.GetFiles(printed));
 
-            dialogs = Execute("BtnExcute", DialogResult.Yes, template);
+            dialogs = Execute("BtnExecute", DialogResult.Yes, template);
             Assert.Equal(template, Control<Label>("Lblひな型").Text);
             Assert.Equal(8, Directory.GetFiles(printed).Length);
 
             Control<RadioButton>("RdToExcel").Checked = true;
             Control<Label>("LblSaveTo").Text = "";
-            dialogs = Execute("BtnExcute");
+            dialogs = Execute("BtnExecute");
             Assert.Equal(new[] { "保存先フォルダを選択してください。" }, dialogs.Messages);
             Assert.Equal(new[] { "ひな型.xlsx" }, Made());
         }
@@ -191,7 +191,7 @@ namespace CertificateV6.Tests
             Reflect.Click(form, "BtnCalcPoint");
             Control<RadioButton>("RdExcelSougou").Checked = true;
 
-            var dialogs = Execute("button3");
+            var dialogs = Execute("BtnExecuteSougou");
 
             Assert.Equal(new[] { "賞状の作成が完了しました。" }, dialogs.Messages);
             Assert.Equal(new[] { "ひな型.xlsx", "男女総合1_さくらSS.xlsx", "男女総合2_みなとSC.xlsx", "男女総合3_青葉クラブ.xlsx" }, Made());
@@ -203,7 +203,7 @@ namespace CertificateV6.Tests
             Control<RadioButton>("RdSelectedTeam").Checked = true;
             Control<DataGridView>("dgvSougou").ClearSelection();
             Control<DataGridView>("dgvSougou").Rows[2].Selected = true;
-            Execute("button3");
+            Execute("BtnExecuteSougou");
             Assert.Equal(new[] { "男子3_青葉クラブ.xlsx" }, Made("青葉クラブ"));
         }
 
@@ -212,17 +212,17 @@ namespace CertificateV6.Tests
         {
             ShowTab("tabPage2");
             Control<DataGridView>("dgvSougou").DataSource = null;
-            var dialogs = Execute("button3");
+            var dialogs = Execute("BtnExecuteSougou");
             Assert.Equal(new[] { "先に得点計算をしましょう。" }, dialogs.Messages);
 
             Control<RadioButton>("rdSougouWomen").Checked = true;
-            Execute("button3");
+            Execute("BtnExecuteSougou");
             Assert.Equal(2, Directory.GetFiles(printed, "printout-*").Length);
-            Execute("button2");
+            Execute("BtnPreviewSougou");
             Assert.Equal(2, Directory.GetFiles(printed, "preview-*").Length);
 
             Control<RadioButton>("RdPdfSougou").Checked = true;
-            Execute("button3");
+            Execute("BtnExecuteSougou");
             Assert.Equal(new[] { "女子1_さくらSS.pdf", "女子2_青葉クラブ.pdf" }, Made("", "*.pdf"));
         }
     }

@@ -88,7 +88,7 @@ namespace CertificateV6.Tests
                 }
 
                 // サーバー再選択 with the right name lists the meet, and 大会選択 takes it.
-                using (new Dialogs(TypeServerName(server.ServerName))) Reflect.Click(select, "button1");
+                using (new Dialogs(TypeServerName(server.ServerName))) Reflect.Click(select, "ReselectServer");
                 Reflect.Click(select, "SelectMeet");
                 Assert.Equal(1, RSS_Settings.MeetNo);
             }
