@@ -20,7 +20,7 @@ namespace CertificateV6
             // relay/individual and class/overall pair, then a fresh set of columns. SetData reads
             // rows back through DgvResults.DataSource, so whatever is bound here is what gets
             // printed or saved.
-            DataTable dtbl = new DataTable();
+            DataTable dtbl;
             string strSQL;
             // With nothing selected, the grid and its DataSource are left as they were.
             if (!(SelectProgram.SelectedItem is Programs p))
@@ -105,10 +105,7 @@ namespace CertificateV6
                 }
                 // A null 組数 stays null, and null > 1 is false. So the heat column appears only for
                 // two or more heats, and 1 or null hides it.
-                int? intHeatCount = p.組数 != null ? (int)p.組数 : (int?)null;
-                int baseValue = 1;
-
-                if (intHeatCount > baseValue)
+                if (p.組数 > 1)
                 {
                     DgvResults.Columns.Add(
                         new DataGridViewTextBoxColumn()
@@ -263,10 +260,7 @@ namespace CertificateV6
                     );
                 }
                 // Same heat-column rule as for relays.
-                int? intHeatCount = p.組数 != null ? (int)p.組数 : (int?)null;
-                int baseValue = 1;
-
-                if (intHeatCount > baseValue)
+                if (p.組数 > 1)
                 {
                     DgvResults.Columns.Add(
                         new DataGridViewTextBoxColumn()

@@ -117,7 +117,6 @@ namespace CertificateV6
         private TabPage tabPage4;
         private TabPage tabPage5;
         private DataGridView DgvKeyWord;
-        private DataGridView DgvSyozoku;
         private DataGridView DgvNameChange;
         private Label label11;
         private Button BtnReGenerate;
@@ -194,8 +193,6 @@ namespace CertificateV6
             DgvKeyWord.Columns["Team"].Width = 80;
             DgvKeyWord.RowHeadersVisible = false;
             DgvKeyWord.AutoResizeColumns(DataGridViewAutoSizeColumnsMode.AllCells);
-
-            CheckAndMakeDbFile();
 
             CheckAndMakeDbFile();
             // The print date defaults to today each time the form loads.
