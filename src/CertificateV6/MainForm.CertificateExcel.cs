@@ -1,5 +1,3 @@
-using ClosedXML.Excel;
-using Microsoft.Data.Sqlite;
 using Microsoft.Office.Interop.Excel;
 using ResultSupport; // ResultSupportライブラリを使用
 using System;
@@ -22,15 +20,15 @@ namespace CertificateV6
         private void SetExcel(System.Data.DataRow dr, bool blnPrint)
         {
             string strTemplate = this.Lblひな型.Text;  // 雛形ファイルのパス
-            Application isoExcelApp = new Application();
-            isoExcelApp.Visible = false;
+            Application excelApp = new Application();
+            excelApp.Visible = false;
             // With alerts off, Excel raises no dialogs (overwrite, close without saving) while it
             // is hidden.
-            isoExcelApp.DisplayAlerts = false;
+            excelApp.DisplayAlerts = false;
             try
             {
                 // テンプレートファイルを開く
-                Microsoft.Office.Interop.Excel.Workbook isoTemplateBook = isoExcelApp.Workbooks.Open(strTemplate);
+                Microsoft.Office.Interop.Excel.Workbook templateBook = excelApp.Workbooks.Open(strTemplate);
 
                 // 必要なシート名（"個人賞状" または "リレー賞状"）
                 Programs program = this.SelectProgram.SelectedItem as Programs;
@@ -39,14 +37,14 @@ namespace CertificateV6
                 string strSheetName = program.IsRelay ? "リレー賞状" : "個人賞状";
 
                 // 新しいワークブックを作成（テンプレートのコピー用）
-                Microsoft.Office.Interop.Excel.Workbook isoNewBook = isoExcelApp.Workbooks.Add();
+                Microsoft.Office.Interop.Excel.Workbook newBook = excelApp.Workbooks.Add();
 
                 // テンプレートから1枚目のシートを新しいワークブックにコピー
-                Microsoft.Office.Interop.Excel.Worksheet isoTemplateSheet = isoTemplateBook.Sheets[strSheetName] as Microsoft.Office.Interop.Excel.Worksheet;
-                if (isoTemplateSheet != null)
+                Microsoft.Office.Interop.Excel.Worksheet templateSheet = templateBook.Sheets[strSheetName] as Microsoft.Office.Interop.Excel.Worksheet;
+                if (templateSheet != null)
                 {
                     // コピー先を明示的に指定
-                    isoTemplateSheet.Copy(Before: isoNewBook.Sheets[1]);
+                    templateSheet.Copy(Before: newBook.Sheets[1]);
                 }
                 else
                 {
@@ -56,14 +54,14 @@ namespace CertificateV6
                 }
 
                 // コピーしたシートを取得（元の名前を保持したままコピーされたシート）
-                Microsoft.Office.Interop.Excel.Worksheet isoNewSheet = isoNewBook.Sheets[strSheetName] as Microsoft.Office.Interop.Excel.Worksheet;
-                if (isoNewSheet == null)
+                Microsoft.Office.Interop.Excel.Worksheet newSheet = newBook.Sheets[strSheetName] as Microsoft.Office.Interop.Excel.Worksheet;
+                if (newSheet == null)
                 {
                     throw new Exception("Failed to copy template sheet.");  // コピー失敗のエラー
                 }
 
                 // テンプレートを閉じる（保存はしない）
-                isoTemplateBook.Close(false);
+                templateBook.Close(false);
 
                 // キーワード置換処理
                 foreach (KeyWord key in KeyWords)
@@ -71,7 +69,7 @@ namespace CertificateV6
                     // The keys handled in GetReplaceValue all start with 【 and end with 】, so none
                     // can be a partial match inside another (【タイム】 is not inside 【タイム分秒】). This
                     // keeps the order of KeyWords from affecting the result.
-                    Microsoft.Office.Interop.Excel.Range rng = isoNewSheet.UsedRange;
+                    Microsoft.Office.Interop.Excel.Range rng = newSheet.UsedRange;
 
                     // 使用範囲の中でキーワードを検索
                     if (rng.Find(key.Key, Type.Missing, XlFindLookIn.xlValues, XlLookAt.xlPart, XlSearchOrder.xlByRows, XlSearchDirection.xlNext, false, Type.Missing, Type.Missing) != null)
@@ -103,61 +101,53 @@ namespace CertificateV6
                     // always produce one file.
                     if (RdPrint.Checked)
                     {
-                        short? relayFlag = 0; // 初期値を0に設定
-                        Programs program2 = this.SelectProgram.SelectedItem as Programs;
-                        if (program2 != null)
-                        {
-                            relayFlag = program2.種目コード;
-                        }
                         // Codes above 5 print RelayPrint.Value copies. A null 種目コード makes this
                         // comparison false and prints once. A RelayPrint value below 1 prints
                         // nothing.
-                        if (relayFlag > 5)
+                        if (program.種目コード > 5)
                         {
                             // リレーの場合は指定回数分印刷
                             for (int i = 1; i <= RelayPrint.Value; i++)
                             {
                                 // From page 1 to page 1, one copy, so only the first page is
                                 // printed. Each loop pass is a separate print job.
-                                isoNewSheet.PrintOut(1, 1, 1, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+                                newSheet.PrintOut(1, 1, 1, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
                             }
                         }
                         else
                         {
                             // 通常の印刷
-                            isoNewSheet.PrintOut(1, 1, 1, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+                            newSheet.PrintOut(1, 1, 1, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
                         }
                     }
                     else if (RdToPdf.Checked)
                     {
-                        string strSavePath = this.LblSaveTo.Text;  // 保存先のパスを取得
                         string fileName = GetSaveName(dr, program) + ".pdf";  // 保存ファイル名の生成
                         // Pages 1 to 1, so the PDF holds only the first page.
-                        isoNewSheet.ExportAsFixedFormat(XlFixedFormatType.xlTypePDF, fileName, Type.Missing, Type.Missing, Type.Missing, 1, 1, Type.Missing, Type.Missing);  // PDFとして保存
+                        newSheet.ExportAsFixedFormat(XlFixedFormatType.xlTypePDF, fileName, Type.Missing, Type.Missing, Type.Missing, 1, 1, Type.Missing, Type.Missing);  // PDFとして保存
                     }
                     else if (RdToExcel.Checked)
                     {
-                        string strSavePath = this.LblSaveTo.Text;  // 保存先のパスを取得
                         string fileName = GetSaveName(dr, program) + ".xlsx";  //  保存ファイル名の生成
                         // SaveAs writes the whole new book, including any blank sheets
                         // Workbooks.Add created next to the copied one. Because DisplayAlerts is
                         // off, an existing file with the same name is overwritten without a
                         // prompt.
-                        isoNewBook.SaveAs(fileName);  // Excelファイルとして保存
+                        newBook.SaveAs(fileName);  // Excelファイルとして保存
                     }
                 }
                 else
                 {
                     // プレビュー表示の場合は印刷ダイアログを表示
-                    isoExcelApp.Visible = true;
+                    excelApp.Visible = true;
                     // Preview mode shows Excel's print preview. The application is made visible
                     // for it and hidden again once PrintOut returns.
-                    isoNewSheet.PrintOut(1, 1, 1, true, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
-                    isoExcelApp.Visible = false;
+                    newSheet.PrintOut(1, 1, 1, true, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+                    excelApp.Visible = false;
                 }
 
                 // Excelファイルを閉じる（保存はしない）
-                isoNewBook.Close(false);
+                newBook.Close(false);
             }
             catch (Exception ex)
             {
@@ -167,11 +157,11 @@ namespace CertificateV6
             finally
             {
                 // Excelアプリケーションを終了し、リソースを解放
-                isoExcelApp.Quit();
+                excelApp.Quit();
                 // Only the Application object is released explicitly. The GC.Collect call lets the
                 // wrappers for the books, sheets and ranges be finalized so the Excel process can
                 // exit.
-                Marshal.ReleaseComObject(isoExcelApp);
+                Marshal.ReleaseComObject(excelApp);
                 GC.Collect();
             }
         }
@@ -201,7 +191,7 @@ namespace CertificateV6
                     {
                         #region 大　漢字3文字
                         case "【大会名】":
-                            rtnValue = this.meet.大会名１?.ToString() ?? string.Empty;
+                            rtnValue = this.meet.大会名１ ?? string.Empty;
                             break;
                         #endregion
                         #region ク　漢字3文字 クラス
@@ -214,7 +204,7 @@ namespace CertificateV6
                             }
                             else
                             {
-                                rtnValue = program.クラス名称?.ToString().Trim() ?? string.Empty;
+                                rtnValue = program.クラス名称?.Trim() ?? string.Empty;
                             }
                             break;
                         #endregion
@@ -236,7 +226,7 @@ namespace CertificateV6
                             {
                                 // Only the era year number is produced, with no era name. Example:
                                 // 2024-04-01 gives 6.
-                                int year = new System.Globalization.JapaneseCalendar().GetYear(date);
+                                int year = new JapaneseCalendar().GetYear(date);
                                 rtnValue = year.ToString();
                             }
                             else
@@ -247,7 +237,7 @@ namespace CertificateV6
                         #endregion
                         #region 開　漢字3文字　開催地
                         case "【開催地】":
-                            rtnValue = meet.開催地?.ToString()?.Trim() ?? string.Empty;
+                            rtnValue = meet.開催地?.Trim() ?? string.Empty;
                             break;
                         #endregion
                         #region 資　漢字3文字　資格級
@@ -271,28 +261,28 @@ namespace CertificateV6
                         #endregion
                         #region 目　漢字2文字 種目
                         case "【種目】":
-                            rtnValue = program.種目.ToString().Trim();
+                            rtnValue = program.種目.Trim();
                             break;
                         #endregion
                         #region 離　漢字2文字 距離
                         case "【距離】":
-                            rtnValue = program.距離.ToString().Trim();
+                            rtnValue = program.距離.Trim();
                             break;
                         #endregion
                         #region 決　漢字2文字 予決
                         case "【予決】":
-                            rtnValue = program.予決.ToString().Trim();
+                            rtnValue = program.予決.Trim();
                             break;
                         #endregion
                         #region 別　漢字2文字 性別
                         case "【性別】":
-                            rtnValue = program.性別.ToString().Trim();
+                            rtnValue = program.性別.Trim();
                             break;
                         #endregion
                         #region 体　漢字2文字 国体
                         case "【国体】":
-                            string strClass = program.クラス名称?.ToString().Trim() ?? string.Empty;
-                            string strSex = program.性別.ToString().Trim(); // 性別を取得
+                            string strClass = program.クラス名称?.Trim() ?? string.Empty;
+                            string strSex = program.性別.Trim(); // 性別を取得
 
                             // クラス名称に基づいて処理を分岐
                             if (strClass.Contains("少年Ａ"))
@@ -334,7 +324,7 @@ namespace CertificateV6
                             // Both dates must parse. If either does not, the age is left blank.
                             string strSeinengappi = dr["生年月日"]?.ToString();
                             if (DateTime.TryParse(strSeinengappi, out DateTime 生年月日) &&
-                                DateTime.TryParse(meet.基準日?.ToString(), out DateTime 基準日))
+                                DateTime.TryParse(meet.基準日, out DateTime 基準日))
                             {
                                 int age = 基準日.Year - 生年月日.Year;
                                 // Example: born 2010-06-15, base date 2024-04-01. The difference
@@ -361,7 +351,7 @@ namespace CertificateV6
                         #endregion
                         #region 場　漢字2文字 会場
                         case "【会場】":
-                            rtnValue = meet.会場?.ToString()?.Trim() ?? string.Empty;
+                            rtnValue = meet.会場?.Trim() ?? string.Empty;
                             break;
                             #endregion
                     }
@@ -535,7 +525,7 @@ namespace CertificateV6
                     {
                         #region 技　6文字　競技タイトル
                         case "【競技タイトル】":
-                            rtnValue = program.FullNameLong.ToString().Trim();
+                            rtnValue = program.FullNameLong.Trim();
                             break;
                         #endregion
                         #region 間　6文字　中間記録分秒
@@ -637,7 +627,7 @@ namespace CertificateV6
                         case "【学】":
                             // Only the first character of the school name is used. An empty name
                             // makes Substring throw, and the placeholder is left in place.
-                            rtnValue = ResultUtilities.Gakusy[Convert.ToInt32(dr["学校コード"])].ToString().Substring(0, 1); ;
+                            rtnValue = ResultUtilities.Gakusy[Convert.ToInt32(dr["学校コード"])].Substring(0, 1);
                             break;
                         #endregion
                         #region 月　漢字1文字　月
