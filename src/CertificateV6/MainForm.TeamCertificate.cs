@@ -2,15 +2,9 @@ using System;
 using System.Data;
 using System.Globalization;
 using System.IO;
-using System.Data;
 using System.Drawing;
-using System.Linq;
 using System.Windows.Forms;
-using ClosedXML.Excel;
 using Excel = Microsoft.Office.Interop.Excel;
-using System.Reflection;
-using System.Security.Cryptography.X509Certificates;
-using Microsoft.VisualBasic;
 
 namespace CertificateV6
 {
@@ -49,7 +43,7 @@ namespace CertificateV6
         /// </summary>
         private string GetSaveName(DataRow dr, ResultSupport.Programs program)
         {
-            string strSaveName = $"{program.FullNameLong.ToString().Replace(" ", "_")}_{dr["Rank"]}_";
+            string strSaveName = $"{program.FullNameLong.Replace(" ", "_")}_{dr["Rank"]}_";
             strSaveName += program.IsRelay ? dr["チーム名"].ToString() : dr["選手名"].ToString();
 
             if (rdSaveDantai.Checked)
@@ -71,7 +65,7 @@ namespace CertificateV6
             }
             else if (rdSaveSyumoku.Checked)
             {
-                string program_name = program.FullNameLong.ToString().Replace(" ", "_");
+                string program_name = program.FullNameLong.Replace(" ", "_");
                 if (!string.IsNullOrEmpty(program_name))
                 {
                     string saveFolderSubPath = Path.Combine(LblSaveTo.Text, program_name);
@@ -437,7 +431,6 @@ namespace CertificateV6
                     }
                     else if (RdPdfSougou.Checked)
                     {
-                        string? saveFolder = LblSougouSaveTo.Text;
                         string pdfPath = $"{GetSaveNameSougou(dr)}.pdf";
                         workSheet.ExportAsFixedFormat(
                             Excel.XlFixedFormatType.xlTypePDF,
@@ -452,7 +445,6 @@ namespace CertificateV6
                     }
                     else if (RdExcelSougou.Checked)
                     {
-                        string? saveFolder = LblSougouSaveTo.Text;
                         string excelPath = $"{GetSaveNameSougou(dr)}.xlsx";
                         newWorkbook.SaveAs(
                             excelPath,
@@ -503,7 +495,7 @@ namespace CertificateV6
         /// "男子2_A". Only per-team grouping adds a sub-folder, and every other option saves in the
         /// root folder.
         /// </summary>
-        private object GetSaveNameSougou(DataRow dr)
+        private string GetSaveNameSougou(DataRow dr)
         {
             string strSaveName;
             if (rdSougouMen.Checked) strSaveName = $"男子{dr["順位"]}_{dr["所属名称"]}";
@@ -539,14 +531,13 @@ namespace CertificateV6
         /// </summary>
         private string GetReplaceValueSougou(string keyword, DataRow dr)
         {
-            DateTime heldDate = DateTime.Now;
             string strReplace = string.Empty;
 
             switch (keyword)
             {
-                case "【大会名】": strReplace = meet.大会名１?.ToString() ?? ""; break;
-                case "【会場】": strReplace = meet.会場?.ToString()?.Trim() ?? string.Empty; break;
-                case "【開催地】": strReplace = meet.開催地?.ToString()?.Trim() ?? string.Empty; break;
+                case "【大会名】": strReplace = meet.大会名１ ?? ""; break;
+                case "【会場】": strReplace = meet.会場?.Trim() ?? string.Empty; break;
+                case "【開催地】": strReplace = meet.開催地?.Trim() ?? string.Empty; break;
                 // Month and day are zero-padded here ("2025年04月05日"), unlike 【月】 and 【日】, which
                 // give "4" and "5".
                 case "【日付西暦】": strReplace = dtpPrint.Value.ToString("yyyy年MM月dd日"); break;
@@ -575,8 +566,8 @@ namespace CertificateV6
             // 抑止フラグが立っている場合は、フラグをリセットして処理をスキップする
             if (suppressTabChangeHandling)
             {
-                // The reset at 561 raises this event again. The flag makes that second call just
-                // record the restored tab without prompting.
+                // Restoring the tab on Cancel raises this event again. The flag makes that second
+                // call just record the restored tab without prompting.
                 suppressTabChangeHandling = false;
                 lastSelectedIndex = tabControl1.SelectedIndex;
                 return;
@@ -588,49 +579,43 @@ namespace CertificateV6
                 if (lastSelectedIndex >= 0 && lastSelectedIndex < tabControl1.TabPages.Count &&
                     tabControl1.TabPages[lastSelectedIndex].Name == "tabPage5" && HasSyozokuChanges())
                 {
-                    // 前のタブが「所属データ」で、かつ変更があるかチェック
-                    if (lastSelectedIndex >= 0 && lastSelectedIndex < tabControl1.TabPages.Count
-                        && (tabControl1.TabPages[lastSelectedIndex].Name == "tabPage5")
-                        && HasSyozokuChanges())
-                    {
-                        DialogResult result = MessageBox.Show(
-                            "所属データに変更があります。変更をデータベースに反映しますか？\n[はい]=反映 [いいえ]=反映せず移動 [キャンセル]=移動を取り消す",
-                            "確認",
-                            MessageBoxButtons.YesNoCancel,
-                            MessageBoxIcon.Question);
+                    DialogResult result = MessageBox.Show(
+                        "所属データに変更があります。変更をデータベースに反映しますか？\n[はい]=反映 [いいえ]=反映せず移動 [キャンセル]=移動を取り消す",
+                        "確認",
+                        MessageBoxButtons.YesNoCancel,
+                        MessageBoxIcon.Question);
 
-                        if (result == DialogResult.Yes)
+                    if (result == DialogResult.Yes)
+                    {
+                        try
                         {
-                            try
-                            {
-                                // If applying fails, the error is shown and the tab change still
-                                // goes ahead.
-                                ApplySyozokuChanges();
-                            }
-                            catch (Exception ex)
-                            {
-                                MessageBox.Show("所属データの更新中にエラーが発生しました。" + ex.Message, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                            }
+                            // If applying fails, the error is shown and the tab change still
+                            // goes ahead.
+                            ApplySyozokuChanges();
                         }
-                        else if (result == DialogResult.No)
+                        catch (Exception ex)
                         {
-                            // 「いいえ」が選択された場合は、現在のデータを元データとして保持
-                            if (dgvSyozoku.DataSource is DataTable changedSyozokuDataTable)
-                            {
-                                // Copy makes a separate table, so later edits in the grid do not
-                                // change this baseline.
-                                syozokuOriginal = changedSyozokuDataTable.Copy();
-                            }
+                            MessageBox.Show("所属データの更新中にエラーが発生しました。" + ex.Message, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }
-                        else if (result == DialogResult.Cancel)
+                    }
+                    else if (result == DialogResult.No)
+                    {
+                        // 「いいえ」が選択された場合は、現在のデータを元データとして保持
+                        if (dgvSyozoku.DataSource is DataTable changedSyozokuDataTable)
                         {
-                            // 「キャンセル」が選択された場合は移動せずにキャンセル
-                            suppressTabChangeHandling = true;
-                            // Set the flag before changing SelectedIndex, because the change
-                            // re-enters this handler at once.
-                            tabControl1.SelectedIndex = lastSelectedIndex;
-                            return;
+                            // Copy makes a separate table, so later edits in the grid do not
+                            // change this baseline.
+                            syozokuOriginal = changedSyozokuDataTable.Copy();
                         }
+                    }
+                    else if (result == DialogResult.Cancel)
+                    {
+                        // 「キャンセル」が選択された場合は移動せずにキャンセル
+                        suppressTabChangeHandling = true;
+                        // Set the flag before changing SelectedIndex, because the change
+                        // re-enters this handler at once.
+                        tabControl1.SelectedIndex = lastSelectedIndex;
+                        return;
                     }
                 }
 
