@@ -6,7 +6,6 @@ using System.IO;
 using System.Text.Json;
 using Microsoft.Data.Sqlite;
 using System.Windows.Forms;
-using System.Runtime.InteropServices;
 using ResultSupport;
 
 namespace CertificateV6
@@ -537,7 +536,7 @@ namespace CertificateV6
                             {
                                 string? existingFormal = row["所属名正式"] is DBNull ? null : row["所属名正式"].ToString()?.Trim();
 
-                                // Case 1: 所属名正式 is empty - just write
+                                // 所属名正式 is empty - just write
                                 if (string.IsNullOrEmpty(existingFormal))
                                 {
                                     row["所属名正式"] = newFormal;
@@ -545,14 +544,14 @@ namespace CertificateV6
                                     continue;
                                 }
 
-                                // Case 2: Same value - no change, silently skip
+                                // Same value - no change, silently skip
                                 if (string.Equals(existingFormal, newFormal, StringComparison.Ordinal))
                                 {
                                     skippedCount++;
                                     continue;
                                 }
 
-                                // Case 3 & 4: Different value - show confirmation (unless overwrite-all is on)
+                                // Different value - show confirmation (unless overwrite-all is on)
                                 bool doOverwrite;
                                 // Once "すべてはい" is chosen, every later differing row in this
                                 // import, across all remaining clubs, is overwritten without a
